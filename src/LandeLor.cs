@@ -243,8 +243,8 @@ namespace LandeLor
             for (int i = 1; i <= MaxSlots; i++)
             {
                 int ReturnI = i;
-                SC.LoadIniFile(Path + "\\Slot" + ReturnI.ToString() + ".ini");
-                Model VNull = SC.CheckCar(Path + "\\Slot" + ReturnI.ToString() + ".ini");
+                SC.LoadIniFile(Path + "/Slot" + ReturnI.ToString() + ".ini");
+                Model VNull = SC.CheckCar(Path + "/Slot" + ReturnI.ToString() + ".ini");
                 if (VNull == "null" || VNull == (Model)(string)null)
                 {
                     if (Slot.Equals("NoSlotFree"))
@@ -289,7 +289,7 @@ namespace LandeLor
             }
 
             if (!(vehicle.OriginalIniPath.Contains(".ini")))
-                vehicle.OriginalIniPath = vehicle.OriginalIniPath + "\\Slot1.ini";
+                vehicle.OriginalIniPath = vehicle.OriginalIniPath + "/Slot1.ini";
 
             Model VNull = SC.CheckCar(vehicle.OriginalIniPath);
             if (VNull == "null" || VNull == (Model)(string)null)
@@ -336,7 +336,7 @@ namespace LandeLor
         {
             int UID = GetUniqueID();
             UniqueIds.Add(UID);
-            string NewPath = "Scripts\\LandeLor\\SavedVehicles\\";
+            string NewPath = "scripts/LandeLor/SavedVehicles/";
             string VehicleIniPath = HKHModHelperNew.SaveCar.GetSavedVehicleIniFromVehicle(vehicle);
             string VehicleGaragePath = HKHModHelperNew.SaveCar.GetSavedVehicleGarageIniFromVehicle(vehicle);
 
@@ -383,7 +383,7 @@ namespace LandeLor
         {
             int UID = GetUniqueID();
             UniqueIds.Add(UID);
-            string NewPath = "Scripts\\LandeLor\\SavedVehicles\\";
+            string NewPath = "scripts/LandeLor/SavedVehicles/";
             string VehicleIniPath = vehicleIni;
             string VehicleGaragePath2 = VehicleGaragePath;
  
@@ -421,7 +421,7 @@ namespace LandeLor
         }
         public static void ReadAllInis()
         {
-            string[] fileEntries = Directory.GetFiles("Scripts\\LandeLor\\SavedVehicles\\", "*.ini");
+            string[] fileEntries = Directory.GetFiles("scripts/LandeLor/SavedVehicles/", "*.ini");
             foreach (string fullPath in fileEntries)
             {
                 LoadIniFile(fullPath);
