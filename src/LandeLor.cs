@@ -351,13 +351,13 @@ namespace LandeLor
                 New_Car.OriginalGarageSize = GarageSize;
                 New_Car.NewIniPath = NewPath + "MMISavedVehicle_" + UID.ToString() + ".ini";
                 SavedVehicles.Add(New_Car);
-                DuplicateVehicleIni(New_Car.OriginalIniPath, New_Car.NewIniPath);
                 SC.LoadIniFile(VehicleIniPath);
                 New_Car.PrimaryColor = SC.Config.GetValue<VehicleColor>("Configurations", "PrimaryColor", New_Car.PrimaryColor);
                 New_Car.SecondaryColor = SC.Config.GetValue<VehicleColor>("Configurations", "SecondaryColor", New_Car.SecondaryColor);
                 New_Car.VehName = SC.Config.GetValue<string>("Configurations", "VehicleName", New_Car.VehName);
                 New_Car.VehHash = SC.Config.GetValue<int>("Configurations", "VehicleHash", New_Car.VehHash);
                 New_Car.LicensePlateText = SC.Config.GetValue<string>("Configurations", "PlanteNo", New_Car.LicensePlateText);
+                DuplicateVehicleIni(New_Car.OriginalIniPath, New_Car.NewIniPath);
                 string PersistantRidesSavePath = "";
                 if (File.Exists("scripts//PersistentRides.dll"))
                 {
