@@ -20,5 +20,20 @@ namespace LandeLor.Tests
             Assert.StartsWith("Model: Adder\nHash: -1216765807\nPrimary Color: MetallicRed\nSecondary Color: MetallicWhite\nLicense Plate: HKH 001\nCreation Date: ", menu.Description);
             Assert.EndsWith("Original Ini: \nGarage/Slot1.ini", menu.Description);
         }
+
+        [Fact]
+        public void CallingTheContactOpensTheMenuOnceDialTimeoutHasPassed()
+        {
+            TestGame.Start(false);
+            MorsMutualInsurance.ifruit.Call("Mors Mutual Insurance (HKH)");
+            Host.Wait(2990);
+            Assert.Null(Host.OpenMenu());
+            Assert.True(MorsMutualInsurance.ifruit.IsOpen);
+
+            Host.Wait(10);
+            Assert.Same(MorsMutualInsurance.mainMenu, Host.OpenMenu());
+            Assert.Empty(MorsMutualInsurance.mainMenu.Items);
+            Assert.False(MorsMutualInsurance.ifruit.IsOpen);
+        }
     }
 }
