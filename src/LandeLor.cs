@@ -108,6 +108,7 @@ namespace LandeLor
                 Item.Description = "When a vehicle is removed from a garage and backed up to MMI, it will also be saved as Persistant Ride (Using Persistant Rides Mod)";
                 Item.CheckboxChanged += (sender, item) =>
                 {
+                    LoadIniFile("scripts//LandeLor//Main.ini");
                     SaveAsPersistantRide = Item.Checked;
                     Config.SetValue<bool>("PersistantRides_Intergration", "SaveAsPersistantRide", SaveAsPersistantRide);
                     Config.Save();
