@@ -8,9 +8,9 @@ namespace HKHModHelperNew
     public class SaveCar
     {
         // The slot ini that each loaded vehicle came from
-        public static Dictionary<Vehicle, string> VehicleInis = new Dictionary<Vehicle, string>();
+        static readonly Dictionary<Vehicle, string> VehicleInis = new Dictionary<Vehicle, string>();
         public ScriptSettings Config;
-        public string IniPath;
+        string IniPath;
         public int VehicleHash;
 
         public void LoadIniFile(string iniName)
