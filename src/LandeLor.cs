@@ -205,14 +205,14 @@ namespace LandeLor
                 return model;
             }
         }
-        public static void DuplicateVehicleIni(string OldPath, string NewPath)
+        public static bool DuplicateVehicleIni(string OldPath, string NewPath)
         {
             GTA.UI.Notification.Show("Old Path ~b~" + OldPath);
             GTA.UI.Notification.Show("New Path ~b~" + NewPath);
             if (string.IsNullOrEmpty(NewPath))
-                return;
+                return false;
             if (string.IsNullOrEmpty(OldPath))
-                return;
+                return false;
             SC.LoadIniFile(OldPath);
 
             TempVehicle?.Delete();
@@ -221,6 +221,8 @@ namespace LandeLor
             {
                 SC.Load(TempVehicle);
             }
+            if (TempVehicle == null)
+                return false;
             SC.RemoveVehicleFromFile();
             SC.LoadIniFile(NewPath);
             if (TempVehicle != null)
@@ -228,6 +230,7 @@ namespace LandeLor
                 SC.SaveWithoutDelete(TempVehicle);
                 TempVehicle?.Delete();
             }
+            return true;
         }
         public static int GetShouldUpdateGarageNow()
         {
@@ -297,8 +300,8 @@ namespace LandeLor
             {
                 Notification.Show("Old Path~b~ " + vehicle.NewIniPath);
                 Notification.Show("New Path~b~ " + vehicle.OriginalIniPath);
-                DuplicateVehicleIni(vehicle.NewIniPath, vehicle.OriginalIniPath);
-                RemoveVehicleFromMMI(vehicle);
+                if (DuplicateVehicleIni(vehicle.NewIniPath, vehicle.OriginalIniPath))
+                    RemoveVehicleFromMMI(vehicle);
             }
             else
             {
@@ -307,8 +310,8 @@ namespace LandeLor
                 GetSlotID(vehicle.OriginalGaragePath, false, vehicle.OriginalGarageSize, ref SlotID, ref Slot);
                 if (!Slot.Equals("NoSlotFree"))
                 {
-                    DuplicateVehicleIni(vehicle.NewIniPath, vehicle.OriginalGaragePath + "Slot" + SlotID.ToString() + ".ini");
-                    RemoveVehicleFromMMI(vehicle);
+                    if (DuplicateVehicleIni(vehicle.NewIniPath, vehicle.OriginalGaragePath + "Slot" + SlotID.ToString() + ".ini"))
+                        RemoveVehicleFromMMI(vehicle);
                 }
             }
             ShouldUpdateGarageNow = 1;
@@ -358,7 +361,11 @@ namespace LandeLor
                 New_Car.VehName = SC.Config.GetValue<string>("Configurations", "VehicleName", New_Car.VehName);
                 New_Car.VehHash = SC.Config.GetValue<int>("Configurations", "VehicleHash", New_Car.VehHash);
                 New_Car.LicensePlateText = SC.Config.GetValue<string>("Configurations", "PlanteNo", New_Car.LicensePlateText);
-                DuplicateVehicleIni(New_Car.OriginalIniPath, New_Car.NewIniPath);
+                if (!DuplicateVehicleIni(New_Car.OriginalIniPath, New_Car.NewIniPath))
+                {
+                    SavedVehicles.Remove(New_Car);
+                    return;
+                }
                 string PersistantRidesSavePath = "";
                 if (File.Exists("scripts//PersistentRides.dll"))
                 {
@@ -405,7 +412,11 @@ namespace LandeLor
                 New_Car.VehHash = SC.Config.GetValue<int>("Configurations", "VehicleHash", New_Car.VehHash);
                 New_Car.LicensePlateText = SC.Config.GetValue<string>("Configurations", "PlanteNo", New_Car.LicensePlateText);
 
-                DuplicateVehicleIni(New_Car.OriginalIniPath, New_Car.NewIniPath);
+                if (!DuplicateVehicleIni(New_Car.OriginalIniPath, New_Car.NewIniPath))
+                {
+                    SavedVehicles.Remove(New_Car);
+                    return;
+                }
                 string PersistantRidesSavePath = "";
 
                 HKHModHelperNew.SaveCar.RemoveVehicleAndSaveToMMI_String(vehicleIni);

@@ -44,5 +44,17 @@ namespace LandeLor.Tests
                 .Select(plate => plate.Replace("License Plate: ", "")));
             Assert.True(new SaveCar().CheckCar("Garage/Slot2.ini") == "null");
         }
+
+        [Fact]
+        public void AVehicleWhoseModelFailsToLoadStaysInItsSlot()
+        {
+            TestGame.Start(false);
+            TestGame.WriteSlot(1, "AddonCar", "ADDON 1");
+            MorsMutualInsurance.SaveVehicleToMMIAndRemoveFromGarage_String("Garage/Slot1.ini", "Garage/", 3, "");
+
+            Assert.Equal("AddonCar", TestGame.Slot(1).GetValue("Configurations", "VehicleName", ""));
+            Assert.Empty(TestGame.SavedInis());
+            Assert.Empty(TestGame.Submenus());
+        }
     }
 }

@@ -46,6 +46,22 @@ namespace LandeLor.Tests
         }
 
         [Fact]
+        public void ABackupWhoseModelFailsToLoadIsKept()
+        {
+            TestGame.Start(false);
+            TestGame.WriteSlot(1, "Adder", "HKH 001");
+            MorsMutualInsurance.SaveVehicleToMMIAndRemoveFromGarage_String("Garage/Slot1.ini", "Garage/", 3, "");
+            ScriptSettings saved = ScriptSettings.Load(TestGame.SavedInis()[0]);
+            saved.SetValue("Configurations", "VehicleHash", 12345);
+            saved.Save();
+            TestGame.Submenus()[0].Items[0].Activate();
+
+            Assert.Equal(12345, ScriptSettings.Load(Assert.Single(TestGame.SavedInis())).GetValue("Configurations", "VehicleHash", 0));
+            Assert.Single(TestGame.Submenus());
+            Assert.True(new SaveCar().CheckCar("Garage/Slot1.ini") == "null");
+        }
+
+        [Fact]
         public void RemoveDeletesTheBackupAndLeavesTheGarage()
         {
             TestGame.Start(false);
