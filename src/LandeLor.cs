@@ -130,14 +130,13 @@ namespace LandeLor
             string SavePath = "";
             if (File.Exists("scripts//PersistentRides.dll"))
             {
-                Assembly Lib1 = Assembly.LoadFrom("scripts/PersistentRides.dll");
+                Assembly PersistentRides = Assembly.LoadFrom("scripts/PersistentRides.dll");
 
-                Type Class2 = Lib1.GetType("PersistantRides.Class1");
-                MethodInfo CMethodname2 = Class2.GetMethod("SaveVehicleToPersistantRides");
-                int Argument2 = 40;
+                Type PersistantRidesClass = PersistentRides.GetType("PersistantRides.Class1");
+                MethodInfo SaveMethod = PersistantRidesClass.GetMethod("SaveVehicleToPersistantRides");
 
-                object[] Mod = { V };
-                SavePath = (string)CMethodname2.Invoke(CMethodname2, Mod);
+                object[] Arguments = { V };
+                SavePath = (string)SaveMethod.Invoke(null, Arguments);
             }
             return SavePath;
         }
@@ -145,28 +144,26 @@ namespace LandeLor
         {
             if (File.Exists("scripts//PersistentRides.dll"))
             {
-                Assembly Lib12 = Assembly.LoadFrom("scripts/PersistentRides.dll");
+                Assembly PersistentRides = Assembly.LoadFrom("scripts/PersistentRides.dll");
 
-                Type Class22 = Lib12.GetType("PersistantRides.Class1");
-                MethodInfo CMethodname22 = Class22.GetMethod("RemoveVehicleFromPersistantRides");
-                int Argument22 = 40;
+                Type PersistantRidesClass = PersistentRides.GetType("PersistantRides.Class1");
+                MethodInfo RemoveMethod = PersistantRidesClass.GetMethod("RemoveVehicleFromPersistantRides");
 
-                object[] Mod2 = { V, false };
-                CMethodname22.Invoke(CMethodname22, Mod2);
+                object[] Arguments = { V, false };
+                RemoveMethod.Invoke(null, Arguments);
             }
         }
         public static void RemoveVehicleFromPersistantRidesString(string SavePath)
         {
             if (File.Exists("scripts//PersistentRides.dll"))
             {
-                Assembly Lib12 = Assembly.LoadFrom("scripts/PersistentRides.dll");
+                Assembly PersistentRides = Assembly.LoadFrom("scripts/PersistentRides.dll");
 
-                Type Class22 = Lib12.GetType("PersistantRides.Class1");
-                MethodInfo CMethodname22 = Class22.GetMethod("RemoveVehicleFromPersistantRidesSavePath");
-                int Argument22 = 40;
+                Type PersistantRidesClass = PersistentRides.GetType("PersistantRides.Class1");
+                MethodInfo RemoveMethod = PersistantRidesClass.GetMethod("RemoveVehicleFromPersistantRidesSavePath");
 
-                object[] Mod2 = { SavePath, true };
-                CMethodname22.Invoke(CMethodname22, Mod2);
+                object[] Arguments = { SavePath, true };
+                RemoveMethod.Invoke(null, Arguments);
             }
         }
         public Model RequestModel(string Name)
