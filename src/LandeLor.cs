@@ -263,20 +263,20 @@ namespace LandeLor
             string SavePath = HKHModHelperNew.SaveCar.GetSavedVehicleIniFromVehicle(vehicle);
             for (int i = 0; i < SavedVehicles.Count; i++)
             {
-                var Mod = SavedVehicles[i];
-                if (SavePath.Equals(Mod.OriginalIniPath) || SC.DoVehiclesMatch(Mod.NewIniPath, vehicle))
+                var SavedVehicle = SavedVehicles[i];
+                if (SavePath.Equals(SavedVehicle.OriginalIniPath) || SC.DoVehiclesMatch(SavedVehicle.NewIniPath, vehicle))
                 {
-                    if (File.Exists(Mod.NewIniPath))
+                    if (File.Exists(SavedVehicle.NewIniPath))
                     {
-                        File.Delete(Mod.NewIniPath);
+                        File.Delete(SavedVehicle.NewIniPath);
                     }
-                    SavedVehicles.Remove(Mod);
+                    SavedVehicles.Remove(SavedVehicle);
                     modLemonUIObjectPool.HideAll();
                     mainMenu.Clear();
                     AddPersistantRidesOption();
-                    foreach (var Mod2 in SavedVehicles)
+                    foreach (var RemainingVehicle in SavedVehicles)
                     {
-                        AddMMIVehicleTomenu(Mod2);
+                        AddMMIVehicleTomenu(RemainingVehicle);
                     }
                 }
             }
@@ -327,9 +327,9 @@ namespace LandeLor
             modLemonUIObjectPool.HideAll();
             mainMenu.Clear();
             AddPersistantRidesOption();
-            foreach (var Mod2 in SavedVehicles)
+            foreach (var RemainingVehicle in SavedVehicles)
             {
-                AddMMIVehicleTomenu(Mod2);
+                AddMMIVehicleTomenu(RemainingVehicle);
             }
             mainMenu.Visible = true; 
         }
@@ -467,16 +467,16 @@ namespace LandeLor
                 ;
             mainMenu.AddSubMenu(MMIVehicle.Menu);
             modLemonUIObjectPool.Add(MMIVehicle.Menu);
-            var MenuItem2 = new NativeItem("Restore Vehicle To Garage");
-            MMIVehicle.Menu.Add(MenuItem2);
-            MenuItem2.Description = "Restore Vehicle to Garage\n\nMors Mutual Insurance Vehicle Info" + "\nModel: " + MMIVehicle.VehName
+            var RestoreItem = new NativeItem("Restore Vehicle To Garage");
+            MMIVehicle.Menu.Add(RestoreItem);
+            RestoreItem.Description = "Restore Vehicle to Garage\n\nMors Mutual Insurance Vehicle Info" + "\nModel: " + MMIVehicle.VehName
                 + "\nHash: " + MMIVehicle.VehHash
                 + "\nPrimary Color: " + MMIVehicle.PrimaryColor
                 + "\nSecondary Color: " + MMIVehicle.SecondaryColor
                 + "\nLicense Plate: " + MMIVehicle.LicensePlateText
                 + "\nCreation Date: " + File.GetCreationTime(MMIVehicle.NewIniPath)
                 ;
-            MenuItem2.Activated += (sender, item) =>
+            RestoreItem.Activated += (sender, item) =>
             {
                 SaveMMIVehicleBackToGarage(MMIVehicle);
             };
@@ -484,31 +484,31 @@ namespace LandeLor
             {
                 if (!string.IsNullOrEmpty(MMIVehicle.PersistantRidesSavePath))
                 {
-                    NativeItem MenuItem4 = new NativeItem("Remvoe Vehicle From Persistant Rides");
-                    MMIVehicle.Menu.Add(MenuItem4);
-                    MenuItem4.Description = "Delete Vehicle From Persistant Rides  (~r~This proccess is irreversible~w~)\n\nMors Mutual Insurance Vehicle Info" + "\nModel: " + MMIVehicle.VehName
+                    NativeItem RemoveFromPersistantRidesItem = new NativeItem("Remvoe Vehicle From Persistant Rides");
+                    MMIVehicle.Menu.Add(RemoveFromPersistantRidesItem);
+                    RemoveFromPersistantRidesItem.Description = "Delete Vehicle From Persistant Rides  (~r~This proccess is irreversible~w~)\n\nMors Mutual Insurance Vehicle Info" + "\nModel: " + MMIVehicle.VehName
                         + "\nHash: " + MMIVehicle.VehHash
                         + "\nPrimary Color: " + MMIVehicle.PrimaryColor
                         + "\nSecondary Color: " + MMIVehicle.SecondaryColor
                         + "\nLicense Plate: " + MMIVehicle.LicensePlateText
                         + "\nCreation Date: " + File.GetCreationTime(MMIVehicle.NewIniPath)
                         ;
-                    MenuItem4.Activated += (sender, item) =>
+                    RemoveFromPersistantRidesItem.Activated += (sender, item) =>
                     {
                         RemoveVehicleFromPersistantRidesString(MMIVehicle.PersistantRidesSavePath);
                     };
                 }
             }
-            NativeItem MenuItem5 = new NativeItem("Remove Vehicle");
-            MMIVehicle.Menu.Add(MenuItem5);
-            MenuItem5.Description = "Delete Vehicle From MMI and Original Garage (~r~This proccess is irreversible~w~)\n\nMors Mutual Insurance Vehicle Info" + "\nModel: " + MMIVehicle.VehName
+            NativeItem RemoveItem = new NativeItem("Remove Vehicle");
+            MMIVehicle.Menu.Add(RemoveItem);
+            RemoveItem.Description = "Delete Vehicle From MMI and Original Garage (~r~This proccess is irreversible~w~)\n\nMors Mutual Insurance Vehicle Info" + "\nModel: " + MMIVehicle.VehName
                 + "\nHash: " + MMIVehicle.VehHash
                 + "\nPrimary Color: " + MMIVehicle.PrimaryColor
                 + "\nSecondary Color: " + MMIVehicle.SecondaryColor
                 + "\nLicense Plate: " + MMIVehicle.LicensePlateText
                 + "\nCreation Date: " + File.GetCreationTime(MMIVehicle.NewIniPath)
                 ;
-            MenuItem5.Activated += (sender, item) =>
+            RemoveItem.Activated += (sender, item) =>
             {
                 RemoveVehicleFromMMI(MMIVehicle);
             };
@@ -630,57 +630,57 @@ namespace LandeLor
                 return;
             for (int i = 0; i < VehicleFadeEffects.Count; ++i)
             {
-                var Mod = VehicleFadeEffects[i];
-                if (Mod.Entity == null)
+                var Effect = VehicleFadeEffects[i];
+                if (Effect.Entity == null)
                 {
                     VehicleFadeEffects.RemoveAt(i);
-                    Mod.StagesCompleted = 10;
+                    Effect.StagesCompleted = 10;
                 }
-                if (Mod.Entity != null)
+                if (Effect.Entity != null)
                 {
-                    if (Mod.StagesCompleted != 3)
+                    if (Effect.StagesCompleted != 3)
                     {
                         //Fade-out
-                        if (Mod.FadeCycle == 0)
+                        if (Effect.FadeCycle == 0)
                         {
-                            if (Game.GameTime >= Mod.NextFadeTime)
+                            if (Game.GameTime >= Effect.NextFadeTime)
                             {
-                                Mod.NextFadeTime = Game.GameTime + 1;
-                                if (Mod.Entity.Opacity - 60 < 0)
+                                Effect.NextFadeTime = Game.GameTime + 1;
+                                if (Effect.Entity.Opacity - 60 < 0)
                                 {
-                                    Mod.Entity.Opacity = 0;
-                                    Mod.FadeCycle = 1;
+                                    Effect.Entity.Opacity = 0;
+                                    Effect.FadeCycle = 1;
                                 }
                                 else
-                                    Mod.Entity.Opacity -= 60;
+                                    Effect.Entity.Opacity -= 60;
                             }
                         }
                         //Fade-in
-                        if (Mod.FadeCycle == 1)
+                        if (Effect.FadeCycle == 1)
                         {
-                            if (Game.GameTime >= Mod.NextFadeTime)
+                            if (Game.GameTime >= Effect.NextFadeTime)
                             {
-                                Mod.NextFadeTime = Game.GameTime + 1;
-                                if (Mod.Entity.Opacity + 60 > 255)
+                                Effect.NextFadeTime = Game.GameTime + 1;
+                                if (Effect.Entity.Opacity + 60 > 255)
                                 {
-                                    ++Mod.StagesCompleted;
-                                    Mod.Entity.Opacity = 255;
-                                    Mod.FadeCycle = 0;
+                                    ++Effect.StagesCompleted;
+                                    Effect.Entity.Opacity = 255;
+                                    Effect.FadeCycle = 0;
                                 }
                                 else
-                                    Mod.Entity.Opacity += 60;
+                                    Effect.Entity.Opacity += 60;
                             }
                         }
                     }
                     else //Done
                     {
-                        Mod.Entity.Opacity = 255;
-                        Mod.StagesCompleted = 10;
-                        if (Mod.DoNotDelete == false)
-                            Mod.Entity.Delete();
+                        Effect.Entity.Opacity = 255;
+                        Effect.StagesCompleted = 10;
+                        if (Effect.DoNotDelete == false)
+                            Effect.Entity.Delete();
                         else
                         {
-                            Mod.Entity.Opacity = Mod.FinalAlpha == -1 ? 0 : Mod.FinalAlpha;
+                            Effect.Entity.Opacity = Effect.FinalAlpha == -1 ? 0 : Effect.FinalAlpha;
                         }
                         VehicleFadeEffects.RemoveAt(i);
                     }
