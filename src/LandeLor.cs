@@ -239,19 +239,15 @@ namespace LandeLor
         }
         public static void GetSlotID(string Path, bool IsEclipse, int MaxSlots, ref int SlotID, ref string Slot)
         {
-            bool FoundSlot = false;
-
             for (int i = 1; i <= MaxSlots; i++)
             {
-                int ReturnI = i;
-                SC.LoadIniFile(Path + "/Slot" + ReturnI.ToString() + ".ini");
-                Model VNull = SC.CheckCar(Path + "/Slot" + ReturnI.ToString() + ".ini");
+                SC.LoadIniFile(Path + "/Slot" + i.ToString() + ".ini");
+                Model VNull = SC.CheckCar(Path + "/Slot" + i.ToString() + ".ini");
                 if (VNull == "null" || VNull == (Model)(string)null)
                 {
                     if (Slot.Equals("NoSlotFree"))
                     {
-                        FoundSlot = true;
-                        SlotID = ReturnI;
+                        SlotID = i;
                         Slot = SlotID.ToString();
                         return;
                     }
