@@ -385,20 +385,18 @@ namespace LandeLor
             int UID = GetUniqueID();
             UniqueIds.Add(UID);
             string NewPath = "scripts/LandeLor/SavedVehicles/";
-            string VehicleIniPath = vehicleIni;
-            string VehicleGaragePath2 = VehicleGaragePath;
  
-            if (!string.IsNullOrWhiteSpace(VehicleIniPath) && !string.IsNullOrWhiteSpace(VehicleGaragePath2))
+            if (!string.IsNullOrWhiteSpace(vehicleIni) && !string.IsNullOrWhiteSpace(VehicleGaragePath))
             {
                 string[] Names = Data.Split('-');
                 MMIVehicle New_Car = new MMIVehicle();
                 New_Car.UniqueID = UID;
-                New_Car.OriginalIniPath = VehicleIniPath;
-                New_Car.OriginalGaragePath = VehicleGaragePath2;
+                New_Car.OriginalIniPath = vehicleIni;
+                New_Car.OriginalGaragePath = VehicleGaragePath;
                 New_Car.OriginalGarageSize = GarageSize;
                 New_Car.NewIniPath = NewPath + "MMISavedVehicle_" + UID.ToString() + ".ini";
                 SavedVehicles.Add(New_Car);
-                SC.LoadIniFile(VehicleIniPath);
+                SC.LoadIniFile(vehicleIni);
                 New_Car.PrimaryColor = SC.Config.GetValue<VehicleColor>("Configurations", "PrimaryColor", New_Car.PrimaryColor);
                 New_Car.SecondaryColor = SC.Config.GetValue<VehicleColor>("Configurations", "SecondaryColor", New_Car.SecondaryColor);
                 New_Car.VehName = SC.Config.GetValue<string>("Configurations", "VehicleName", New_Car.VehName);
@@ -410,8 +408,6 @@ namespace LandeLor
                     SavedVehicles.Remove(New_Car);
                     return;
                 }
-                string PersistantRidesSavePath = "";
-
                 HKHModHelperNew.SaveCar.RemoveVehicleAndSaveToMMI_String(vehicleIni);
                 AddMMIVehicleTomenu(New_Car);
                 LoadIniFile(New_Car.NewIniPath);
