@@ -105,7 +105,7 @@ namespace LandeLor
                 // CHECK IF CAMERA HAS BEEN DELETED
                 if (Mod_Cameras.Count > 0)
                 {
-                    for (int i = Mod_Cameras.Count; i < 1 ? false : true; i--)
+                    for (int i = Mod_Cameras.Count; i > 0; i--)
                     {
                         if (i - 1 >= 0)
                         {
@@ -129,7 +129,7 @@ namespace LandeLor
                 // CHECK IF BLIPS HAVE BEEN DELETED
                 if (Mod_Blips.Count > 0)
                 {
-                    for (int i = Mod_Blips.Count; i < 1 ? false : true; i--)
+                    for (int i = Mod_Blips.Count; i > 0; i--)
                     {
                         if (i - 1 >= 0)
                         {
@@ -153,7 +153,7 @@ namespace LandeLor
                 // CHECK IF VEHICLES HAVE BEEN DELETED
                 if (Mod_Vehicles.Count > 0)
                 {
-                    for (int i = Mod_Vehicles.Count; i < 1 ? false : true; i--)
+                    for (int i = Mod_Vehicles.Count; i > 0; i--)
                     {
                         if (i - 1 >= 0)
                         {
@@ -177,7 +177,7 @@ namespace LandeLor
                 // CHECK IF PEDS HAVE BEEN DELETED
                 if (Mod_Peds.Count > 0)
                 {
-                    for (int i = Mod_Peds.Count; i < 1 ? false : true; i--)
+                    for (int i = Mod_Peds.Count; i > 0; i--)
                     {
                         if (i - 1 >= 0)
                         {
@@ -201,7 +201,7 @@ namespace LandeLor
                 // CHECK IF PROPS HAVE BEEN DELETED
                 if (Mod_Props.Count > 0)
                 {
-                    for (int i = Mod_Props.Count; i < 1 ? false : true; i--)
+                    for (int i = Mod_Props.Count; i > 0; i--)
                     {
                         if (i - 1 >= 0)
                         {
@@ -225,7 +225,7 @@ namespace LandeLor
                 // CHECK THAT PTFX EFFECTS ARE STILL THERE
                 if (Mod_PTFX.Count > 0)
                 {
-                    for (int i = Mod_PTFX.Count; i < 1 ? false : true; i--)
+                    for (int i = Mod_PTFX.Count; i > 0; i--)
                     {
                         if (i - 1 >= 0)
                         {
