@@ -78,7 +78,7 @@ namespace LandeLor
                 Config = ScriptSettings.Load(iniName);
                 SaveAsPersistantRide = Config.GetValue<bool>("PersistantRides_Intergration", "SaveAsPersistantRide", SaveAsPersistantRide);
             }
-            catch (Exception e1)
+            catch (Exception)
             {
                 Notification.Show("~r~Error~w~: Config.ini Failed To Load.");
             }
@@ -243,7 +243,7 @@ namespace LandeLor
             {
                 SC.LoadIniFile(Path + "/Slot" + i.ToString() + ".ini");
                 Model VNull = SC.CheckCar(Path + "/Slot" + i.ToString() + ".ini");
-                if (VNull == "null" || VNull == (Model)(string)null)
+                if (VNull == "null" || VNull == (string)null)
                 {
                     if (Slot.Equals("NoSlotFree"))
                     {
@@ -289,7 +289,7 @@ namespace LandeLor
                 vehicle.OriginalIniPath = vehicle.OriginalIniPath + "/Slot1.ini";
 
             Model VNull = SC.CheckCar(vehicle.OriginalIniPath);
-            if (VNull == "null" || VNull == (Model)(string)null)
+            if (VNull == "null" || VNull == (string)null)
             {
                 Notification.Show("Old Path~b~ " + vehicle.NewIniPath);
                 Notification.Show("New Path~b~ " + vehicle.OriginalIniPath);
@@ -359,13 +359,11 @@ namespace LandeLor
                     SavedVehicles.Remove(New_Car);
                     return;
                 }
-                string PersistantRidesSavePath = "";
                 if (File.Exists("scripts//PersistentRides.dll"))
                 {
                     if (SaveAsPersistantRide)
                     {
-                        PersistantRidesSavePath = SaveVehicleToPersistantRides(vehicle);
-                        New_Car.PersistantRidesSavePath = PersistantRidesSavePath;
+                        New_Car.PersistantRidesSavePath = SaveVehicleToPersistantRides(vehicle);
                     }
                 }
                 HKHModHelperNew.SaveCar.RemoveVehicleAndSaveToMMI(vehicle);
