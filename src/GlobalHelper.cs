@@ -248,9 +248,9 @@ namespace LandeLor
 
         #region Model handling
 
-        public static Model RequestModel(string Prop)
+        public static Model RequestModel(string modelName)
         {
-            var Model = new Model(Prop);
+            var Model = new Model(modelName);
             Model.Request(250);
             if (Model.IsInCdImage && Model.IsValid)
             {
@@ -264,9 +264,9 @@ namespace LandeLor
             }
         }
 
-        public static Model RequestModel(VehicleHash Prop)
+        public static Model RequestModel(VehicleHash vehicleHash)
         {
-            var Model = new Model(Prop);
+            var Model = new Model(vehicleHash);
             Model.Request(250);
             if (Model.IsInCdImage && Model.IsValid)
             {
@@ -280,9 +280,9 @@ namespace LandeLor
             }
         }
 
-        public static Model RequestModel(int Prop)
+        public static Model RequestModel(int modelHash)
         {
-            var Model = new Model(Prop);
+            var Model = new Model(modelHash);
             Model.Request(250);
             if (Model.IsInCdImage && Model.IsValid)
             {
