@@ -214,19 +214,13 @@ namespace LandeLor
 
             TempVehicle?.Delete();
             TempVehicle = GlobalHelper.CreateVehicle(GlobalHelper.RequestModel(SC.VehicleHash), GTA.Math.Vector3.Zero, 0f);
-            if (TempVehicle != null)
-            {
-                SC.Load(TempVehicle);
-            }
             if (TempVehicle == null)
                 return false;
+            SC.Load(TempVehicle);
             SC.RemoveVehicleFromFile();
             SC.LoadIniFile(NewPath);
-            if (TempVehicle != null)
-            {
-                SC.SaveWithoutDelete(TempVehicle);
-                TempVehicle?.Delete();
-            }
+            SC.SaveWithoutDelete(TempVehicle);
+            TempVehicle.Delete();
             return true;
         }
         public static int GetShouldUpdateGarageNow()
