@@ -341,7 +341,6 @@ namespace LandeLor
                 New_Car.OriginalGaragePath = VehicleGaragePath;
                 New_Car.OriginalGarageSize = GarageSize;
                 New_Car.NewIniPath = NewPath + "MMISavedVehicle_" + UID.ToString() + ".ini";
-                SavedVehicles.Add(New_Car);
                 SC.LoadIniFile(VehicleIniPath);
                 New_Car.PrimaryColor = SC.Config.GetValue<VehicleColor>("Configurations", "PrimaryColor", New_Car.PrimaryColor);
                 New_Car.SecondaryColor = SC.Config.GetValue<VehicleColor>("Configurations", "SecondaryColor", New_Car.SecondaryColor);
@@ -349,10 +348,8 @@ namespace LandeLor
                 New_Car.VehHash = SC.Config.GetValue<int>("Configurations", "VehicleHash", New_Car.VehHash);
                 New_Car.LicensePlateText = SC.Config.GetValue<string>("Configurations", "PlanteNo", New_Car.LicensePlateText);
                 if (!DuplicateVehicleIni(New_Car.OriginalIniPath, New_Car.NewIniPath))
-                {
-                    SavedVehicles.Remove(New_Car);
                     return;
-                }
+                SavedVehicles.Add(New_Car);
                 if (File.Exists("scripts//PersistentRides.dll"))
                 {
                     if (SaveAsPersistantRide)
@@ -387,7 +384,6 @@ namespace LandeLor
                 New_Car.OriginalGaragePath = VehicleGaragePath;
                 New_Car.OriginalGarageSize = GarageSize;
                 New_Car.NewIniPath = NewPath + "MMISavedVehicle_" + UID.ToString() + ".ini";
-                SavedVehicles.Add(New_Car);
                 SC.LoadIniFile(vehicleIni);
                 New_Car.PrimaryColor = SC.Config.GetValue<VehicleColor>("Configurations", "PrimaryColor", New_Car.PrimaryColor);
                 New_Car.SecondaryColor = SC.Config.GetValue<VehicleColor>("Configurations", "SecondaryColor", New_Car.SecondaryColor);
@@ -396,10 +392,8 @@ namespace LandeLor
                 New_Car.LicensePlateText = SC.Config.GetValue<string>("Configurations", "PlanteNo", New_Car.LicensePlateText);
 
                 if (!DuplicateVehicleIni(New_Car.OriginalIniPath, New_Car.NewIniPath))
-                {
-                    SavedVehicles.Remove(New_Car);
                     return;
-                }
+                SavedVehicles.Add(New_Car);
                 HKHModHelperNew.SaveCar.RemoveVehicleAndSaveToMMI_String(vehicleIni);
                 AddMMIVehicleTomenu(New_Car);
                 LoadIniFile(New_Car.NewIniPath);
